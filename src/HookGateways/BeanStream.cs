@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using BRARENEX.Common.Hooks.Interfaces;
-using BRARENEX.Gateways.Models;
 using Autofac;
 namespace BRARENEX.Gateways
 {

@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
+using System.Web;
 using BRARENEX.Common.Hooks.Interfaces;
+using Newtonsoft.Json;
 
 namespace BRARENEX.Gateways
 {
@@ -42,6 +45,57 @@ namespace BRARENEX.Gateways
          ConstructRequest(ref jsonInput, jsonConfVars);
          SendRequest(ref jsonInput);
          return (jsonInput);
+      }
+
+      private void ConstructRequest(ref String jsonInput, String jsonConfVars)
+      {
+         dynamic data = JsonConvert.DeserializeObject(jsonInput);
+         dynamic confData = JsonConvert.DeserializeObject(jsonConfVars);
+         if (String.IsNullOrWhiteSpace((data.Url).ToString()))
+         {
+            data.Url = GatewayUrl;
+         }
+         String[,] postFields = {
+            { CustomerId, "CustomerID" }, { FirstName, "FirstName" }, { LastName, "LastName" },
+            { CreditCardNo, "CreditCardNo" }, { CreditCardType, "CreditCardType" }, { CVV2, "Cvv2" },
+            { BillingAddress, "BillingAddress1" }, { BillingCity, "City" }, { BillingState, "State" },
+            { BillingCountry, "CountryName" }, { ZipCode, "ZipCode" }, { BillingPhone, "BillingPhone" },
+            { BillingFax, "BillingFax" }, { BillingEmail, "BillingEmail" }, { TransactionId, "TransactionKey" },
+            { ItemName, "ItemName" }, { ItemNumber, "ItemNumber" }, { ExpiryMonth, "Month" }
+         };
+         String postRequest = "";
+         for (int i = 0; i < postFields.GetLength(0); i++)
+         {
+            if (postFields[i, 0] != "" && data[postFields[i, 1]] != null)
+            {
+               postRequest += $"{postFields[i, 0]}={HttpUtility.UrlEncode((data[postFields[i, 1]]).ToString())}&";
+            }
+         }
+         if (Amount != "" && data.GatewayAmount != null)
+         {
+            postRequest += $"{Amount}={((decimal)data.GatewayAmount).ToString("F" + DecimalPosition, CultureInfo.InvariantCulture)}&";
+         }
+         if (ExpDate != "" && data.Month != null && data.Year != null)
+         {
+            postRequest += $"{ExpDate}={FormatDate(ExpDateFormat, (data.Month).ToString(), (data.Year).ToString())}&";
+         }
+         if (ExpiryYear != "" && data.Year != null)
+         {
+            postRequest += $"{ExpiryYear}={FormatDate(ExpDateFormat, (data.Year).ToString())}&";
+         }
+         if (confData.GatewayConfVariables != null)
+         {
+            foreach (dynamic confVariable in confData.GatewayConfVariables)
+            {
+               if ((confVariable.IsPost).ToString() == "True" && (confVariable.VariableName).ToString() != "TAMPER_PROOF_SEAL")
+               {
+                  postRequest += $"{confVariable.VariableName}={confVariable.VariableValue}&";
+               }
+            }
+         }
+         data.PostRequest = postRequest + AppendWithRequest(jsonConfVars);
+         data.GatewayConfigs = confData.GatewayConfVariables;
+         jsonInput = JsonConvert.SerializeObject(data);
       }
    }
 

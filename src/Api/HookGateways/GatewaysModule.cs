@@ -12,7 +12,7 @@ using BRARENEX.Common.Hooks.Interfaces;
 namespace BRARENEX.Gateways
 {
     [Obfuscation(Exclude=true, ApplyToMembers=true)]
-	public class GatewaysModule : Module
+	public class GatewaysModule : Autofac.Module
 	{
 		protected override void Load(ContainerBuilder builder)
 		{

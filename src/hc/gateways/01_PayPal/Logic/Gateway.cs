@@ -1,5 +1,8 @@
 using BRARENEX.Common.Hooks.Interfaces;
 using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Web;
 
 namespace BRARENEX.Gateways
 {
@@ -40,6 +43,70 @@ namespace BRARENEX.Gateways
             this.ConstructRequest(ref jsonInput, jsonConfVars);
             return jsonInput;
         }        
+
+        #endregion
+
+        #region Private Methods
+
+        private void ConstructRequest(ref string jsonInput, string jsonConfVars)
+        {
+            dynamic jData = JsonConvert.DeserializeObject(jsonInput);
+            dynamic jConfVars = JsonConvert.DeserializeObject(jsonConfVars);
+            if (string.IsNullOrWhiteSpace(jData.Url.ToString()))
+            {
+                jData.Url = GatewayUrl;
+            }
+            string[,] postFields = {
+                { CustomerId, "CustomerID" }, { FirstName, "FirstName" }, { LastName, "LastName" },
+                { CreditCardNo, "CreditCardNo" }, { CreditCardType, "CreditCardType" }, { CVV2, "Cvv2" },
+                { BillingAddress, "BillingAddress1" }, { BillingCity, "City" }, { BillingState, "State" },
+                { BillingCountry, "CountryName" }, { ZipCode, "ZipCode" }, { BillingPhone, "BillingPhone" },
+                { BillingFax, "BillingFax" }, { BillingEmail, "BillingEmail" }, { TransactionId, "TransactionKey" },
+                { ItemName, "ItemName" }, { ItemNumber, "ItemNumber" }, { ExpiryMonth, "Month" }
+            };
+            var postPairs = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < postFields.GetLength(0); i++)
+            {
+                if (postFields[i, 0] != "" && jData[postFields[i, 1]] != null)
+                {
+                    postPairs.Add(new KeyValuePair<string, string>(postFields[i, 0], jData[postFields[i, 1]].ToString()));
+                }
+            }
+            if (Amount != "" && jData.GatewayAmount != null)
+            {
+                postPairs.Add(new KeyValuePair<string, string>(Amount, ((decimal)jData.GatewayAmount).ToString("F" + DecimalPosition, CultureInfo.InvariantCulture)));
+            }
+            if (ExpDate != "" && jData.Month != null && jData.Year != null)
+            {
+                postPairs.Add(new KeyValuePair<string, string>(ExpDate, this.FormatDate(ExpDateFormat, jData.Month.ToString(), jData.Year.ToString())));
+            }
+            if (ExpiryYear != "" && jData.Year != null)
+            {
+                postPairs.Add(new KeyValuePair<string, string>(ExpiryYear, this.FormatDate(ExpDateFormat, jData.Year.ToString())));
+            }
+            if (jConfVars.GatewayConfVariables != null)
+            {
+                foreach (dynamic confVariable in jConfVars.GatewayConfVariables)
+                {
+                    if (confVariable.IsPost.ToString() == "True" && confVariable.VariableName.ToString() != "TAMPER_PROOF_SEAL")
+                    {
+                        postPairs.Add(new KeyValuePair<string, string>(confVariable.VariableName.ToString(), confVariable.VariableValue.ToString()));
+                    }
+                }
+            }
+            string postRequest = string.Empty;
+            if (IsHtml)
+            {
+                postRequest = "<form name=\"" + GatewayName + "\" action=\"" + HttpUtility.HtmlEncode(jData.Url.ToString()) + "\" method=\"post\">";
+                foreach (var postPair in postPairs)
+                {
+                    postRequest += "<input type=\"hidden\" name=\"" + HttpUtility.HtmlEncode(postPair.Key) + "\" value=\"" + HttpUtility.HtmlEncode(postPair.Value) + "\" />";
+                }
+                postRequest += "</form><script type=\"text/javascript\">document.forms[\"" + GatewayName + "\"].submit();</script>";
+            }
+            jData.PostRequest = postRequest;
+            jsonInput = JsonConvert.SerializeObject(jData);
+        }
 
         #endregion
     }
