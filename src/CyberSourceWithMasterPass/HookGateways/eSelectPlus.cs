@@ -16,9 +16,9 @@ using Newtonsoft.Json;
             {
                 for (var i = 0; i < theArray.Count; i++)
                 {
-                    if (!string.IsNullOrEmpty(theArray[i].VariableName) && theArray[i].IsPost.ToString() == "True" && theArray[i].VariableName != "TAMPER_PROOF_SEAL")
+                    if (!string.IsNullOrEmpty((string)theArray[i].VariableName) && theArray[i].IsPost.ToString() == "True" && theArray[i].VariableName != "TAMPER_PROOF_SEAL")
                     {
-                        if (!string.IsNullOrEmpty(theArray[i].VariableValue) && theArray[i].VariableName == "send-ipn")
+                        if (!string.IsNullOrEmpty((string)theArray[i].VariableValue) && theArray[i].VariableName == "send-ipn")
                         {
                             HTMLDATAToDB += theArray[i].VariableValue;
                         }
