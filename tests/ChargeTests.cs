@@ -46,6 +46,17 @@ namespace BRARENEX.Gateways.Tests
             Assert.Contains("&x_amount=10.50&x_exp_date=122027&", (string)answer.PostRequest);
         }
 
+        // PaymentGatewayID 5 and 1 would each flip the verdict if it were read instead of trnApproved.
+        [Theory]
+        [InlineData(true, "5", "Approved")]
+        [InlineData(false, "1", "Failed")]
+        public void BeanstreamChargeFollowsTrnApproved(bool approve, string paymentGatewayId, string result)
+        {
+            dynamic answer = Charge("Beanstream", "beanstream", approve, "\"PaymentGatewayID\": 3", "\"PaymentGatewayID\": " + paymentGatewayId);
+            Assert.Equal(result, (string)answer.Result);
+            Assert.Contains("&trnAmount=10.50&trnExpYear=27&", (string)answer.PostRequest);
+        }
+
         [Theory]
         [InlineData(true, "APPROVED", "")]
         [InlineData(false, "DECLINED", "Transaction declined by the card issuer")]

@@ -12,7 +12,7 @@ namespace BRARENEX.Gateways
             string response;
 
             string[] commentSeperator = { "&", "=" };
-            string[] blahs = gatewayResponse.Split(commentSeperator,
+            string[] blahs = jsonInput.Split(commentSeperator,
                                 StringSplitOptions.RemoveEmptyEntries);
 
 
