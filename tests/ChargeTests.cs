@@ -25,7 +25,7 @@ namespace BRARENEX.Gateways.Tests
         static dynamic Charge(string gateway, string sample, bool approve, string from = null, string to = null)
         {
             int port = FreePort();
-            using (new GatewayStandIn(port) { Approve = approve })
+            using (new GatewayStandIn(port) { Approve = approve, BeanstreamPasscode = "beanstream-api-passcode" })
             {
                 string request = Sample(sample + "-request.json", port);
                 if (from != null)
@@ -57,12 +57,13 @@ namespace BRARENEX.Gateways.Tests
             Assert.Contains("&trnAmount=10.50&trnExpYear=27&", (string)answer.PostRequest);
         }
 
+        // A name beyond Latin-1 makes the XML order longer in bytes than in characters.
         [Theory]
         [InlineData(true, "APPROVED", "")]
         [InlineData(false, "DECLINED", "Transaction declined by the card issuer")]
         public void PsiGateChargeGivesResultAndErrorDesc(bool approve, string result, string errorDesc)
         {
-            dynamic answer = Charge("PSiGate", "psigate", approve);
+            dynamic answer = Charge("PSiGate", "psigate", approve, "\"Jane\"", "\"Łucja\"");
             Assert.Equal(result, (string)answer.Result);
             Assert.Equal(errorDesc, (string)answer.ErrorDesc);
         }
@@ -88,12 +89,15 @@ namespace BRARENEX.Gateways.Tests
             }
         }
 
-        [Fact]
-        public void GatewayThatNothingAnswersFails()
+        // PSiGate has no verdict to give for an answer that never came.
+        [Theory]
+        [InlineData("Authorize.Net", "authorize", "Failed")]
+        [InlineData("PSiGate", "psigate", null)]
+        public void GatewayThatNothingAnswersFails(string gateway, string sample, string result)
         {
-            string request = Sample("authorize-request.json", FreePort());
-            dynamic answer = JsonConvert.DeserializeObject(Resolve("Authorize.Net").RequestPaymentGateway(request, GatewaysTests.Sample("authorize-conf.json")));
-            Assert.Equal("Failed", (string)answer.Result);
+            string request = Sample(sample + "-request.json", FreePort());
+            dynamic answer = JsonConvert.DeserializeObject(Resolve(gateway).RequestPaymentGateway(request, GatewaysTests.Sample(sample + "-conf.json")));
+            Assert.Equal(result, (string)answer.Result);
             Assert.Equal("-73500200", (string)answer.GatewayResponse);
         }
     }

@@ -19,7 +19,7 @@ namespace BRARENEX.Gateways
                 if (!string.IsNullOrEmpty(inputs.Url.ToString()))
                 {
                     objRequest = (HttpWebRequest)WebRequest.Create(inputs.Url.ToString());
-                    objRequest.Headers[HttpRequestHeader.Authorization] = "Passcode " + "YOUR_PASSCODE_HERE";
+                    objRequest.Headers[HttpRequestHeader.Authorization] = "Passcode " + inputs.Passcode;
                     objRequest.ContentType = "application/x-www-form-urlencoded";
                     objRequest.Method = "POST";
                     objRequest.ContentLength = inputs.PostRequest.ToString().Length;

@@ -23,6 +23,9 @@ namespace Stubs
 
         public bool Approve { get; set; }
 
+        // The API passcode that Beanstream holds for the merchant; a charge sent without it is declined.
+        public string BeanstreamPasscode { get; set; }
+
         public GatewayStandIn(int port)
         {
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -55,7 +58,7 @@ namespace Stubs
                     return;
                 }
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                string answer = Answer(context.Request.Url.AbsolutePath, body);
+                string answer = Answer(context.Request.Url.AbsolutePath, body, context.Request.Headers["Authorization"]);
                 context.Response.StatusCode = answer == null ? 404 : 200;
                 byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -63,7 +66,7 @@ namespace Stubs
             }
         }
 
-        private string Answer(string path, string body)
+        private string Answer(string path, string body, string authorization)
         {
             var form = HttpUtility.ParseQueryString(body);
             string transactionId = Interlocked.Increment(ref lastTransactionId).ToString();
@@ -74,8 +77,9 @@ namespace Stubs
                         Approve ? "This transaction has been approved." : "This transaction has been declined.",
                         Approve ? "A" + transactionId : "", "Y", transactionId, form["x_invoice_num"], form["x_description"], form["x_amount"]);
                 case "/beanstream":
-                    return "trnApproved=" + (Approve ? "1" : "0") + "&trnId=" + transactionId
-                        + "&messageText=" + (Approve ? "Approved" : "DECLINED") + "&trnOrderNumber="
+                    bool approved = Approve && authorization == "Passcode " + BeanstreamPasscode;
+                    return "trnApproved=" + (approved ? "1" : "0") + "&trnId=" + transactionId
+                        + "&messageText=" + (approved ? "Approved" : "DECLINED") + "&trnOrderNumber="
                         + HttpUtility.UrlEncode(form["trnOrderNumber"]) + "&trnAmount=" + HttpUtility.UrlEncode(form["trnAmount"]);
                 case "/eselectplus":
                     string key = "hpp" + Guid.NewGuid().ToString("N");

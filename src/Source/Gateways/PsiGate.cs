@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.Net;
+using System.Text;
 
 namespace BRARENEX.Gateways
 {
@@ -23,7 +24,7 @@ namespace BRARENEX.Gateways
                     webRequest = (HttpWebRequest)WebRequest.Create(jsonObject.Url.ToString());
                     webRequest.ContentType = "application/x-www-form-urlencoded";
                     webRequest.Method = "POST";
-                    webRequest.ContentLength = jsonObject.PostRequest.ToString().Length;
+                    webRequest.ContentLength = Encoding.UTF8.GetByteCount(jsonObject.PostRequest.ToString());
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     try
                     {
@@ -51,7 +52,7 @@ namespace BRARENEX.Gateways
             }
             catch (Exception)
             {
-                response = "-73500200";
+                jsonObject.GatewayResponse = "-73500200";
             }
             string dataContained = string.Empty;
             if (!string.IsNullOrEmpty(response))
@@ -80,8 +81,8 @@ namespace BRARENEX.Gateways
 
             dynamic gatewayObject = JsonConvert.DeserializeObject(jsonOutput);
 
-            jsonObject.Result = gatewayObject.Approved.ToString();
-            jsonObject.ErrorDesc = gatewayObject.ErrMsg.ToString();
+            jsonObject.Result = gatewayObject?.Approved.ToString();
+            jsonObject.ErrorDesc = gatewayObject?.ErrMsg.ToString();
             jsonObject.ErrorCode = transResponse;
             jsonInput = JsonConvert.SerializeObject(jsonObject);
         }

@@ -71,6 +71,7 @@ namespace BRARENEX.Gateways {
 
             if (confVars.GatewayConfVariables != null) {
                 foreach (dynamic confVar in confVars.GatewayConfVariables) {
+                    if (confVar.VariableName.ToString() == "Passcode") inputs.Passcode = confVar.VariableValue;
                     if (confVar.IsPost.ToString() == "True" && confVar.VariableName.ToString() != "TAMPER_PROOF_SEAL")
                         postRequest += String.Format("{0}={1}&", confVar.VariableName, confVar.VariableValue);
                 }
