@@ -7,7 +7,7 @@ namespace BRARENEX.Gateways
 {
     public partial class AuthdotNet : Common.Hooks.Interfaces.IGatewaysBase
     {
-        #region IGateway Mmebers
+        #region IGatewaysBase Members
 
         public string ParseResponse(string gatewayResponse, string jsonInput)
         {

@@ -12,7 +12,7 @@ namespace BRARENEX.Gateways
         void SendRequest(ref string jsonInput)
         {
             dynamic requestObject = JsonConvert.DeserializeObject(jsonInput);
-            string testReturnValue = "73500261";
+            string errorCode = "73500261";
             string postResponse = "";
             StreamWriter requestWriter = null;
             HttpWebRequest webRequest = null;
@@ -33,7 +33,7 @@ namespace BRARENEX.Gateways
                     }
                     catch (Exception)
                     {
-                        testReturnValue = "-73500100";
+                        errorCode = "-73500100";
                     }
                     finally
                     {
@@ -54,26 +54,26 @@ namespace BRARENEX.Gateways
             if (!string.IsNullOrEmpty(postResponse))
             {
                 requestObject.GatewayResponse = postResponse;
-                var partnerId = string.Empty;
+                var paymentDetails = string.Empty;
                 if (!string.IsNullOrEmpty(requestObject.PaymentGatewayID.ToString()) && int.Parse(requestObject.PaymentGatewayID.ToString()) > 0)
                 {
-                    partnerId += String.Format("{0}={1}&", "GatewayId", requestObject.PaymentGatewayID.ToString());
+                    paymentDetails += String.Format("{0}={1}&", "GatewayId", requestObject.PaymentGatewayID.ToString());
                 }
                 if (!string.IsNullOrEmpty(requestObject.TransactionKey.ToString()))
                 {
-                    partnerId += String.Format("{0}={1}&", "TransactionId", requestObject.TransactionKey.ToString());
+                    paymentDetails += String.Format("{0}={1}&", "TransactionId", requestObject.TransactionKey.ToString());
                 }
                 if (!string.IsNullOrEmpty(requestObject.OwnerID.ToString()) && int.Parse(requestObject.OwnerID.ToString()) > 0)
                 {
-                    partnerId += String.Format("{0}={1}&", "OwnerId", requestObject.OwnerID.ToString());
+                    paymentDetails += String.Format("{0}={1}&", "OwnerId", requestObject.OwnerID.ToString());
                 }
                 if (!string.IsNullOrEmpty(requestObject.AmountToPay.ToString()) && decimal.Parse(requestObject.AmountToPay.ToString()) > 0)
                 {
-                    partnerId += String.Format("{0}={1}&", "AmountToPay", requestObject.AmountToPay.ToString());
+                    paymentDetails += String.Format("{0}={1}&", "AmountToPay", requestObject.AmountToPay.ToString());
                 }
-                requestObject.Result = ParseResponse(partnerId, postResponse);
+                requestObject.Result = ParseResponse(paymentDetails, postResponse);
             }
-            requestObject.ErrorCode = testReturnValue;
+            requestObject.ErrorCode = errorCode;
             jsonInput = JsonConvert.SerializeObject(requestObject);
         }
     }

@@ -11,16 +11,16 @@ namespace BRARENEX.Gateways
         {
             string response;
 
-            string[] commentSeperator = { "&", "=" };
-            string[] blahs = jsonInput.Split(commentSeperator,
+            string[] separators = { "&", "=" };
+            string[] responseFields = jsonInput.Split(separators,
                                 StringSplitOptions.RemoveEmptyEntries);
 
 
-            if (blahs.Length > 1 && blahs[1].Contains("1"))
+            if (responseFields.Length > 1 && responseFields[1].Contains("1"))
             {
                 response = "Approved";
             }
-            else if (blahs.Length > 1 && blahs[1].Contains("0"))
+            else if (responseFields.Length > 1 && responseFields[1].Contains("0"))
             {
                 response = "Failed";
             }

@@ -11,7 +11,7 @@ namespace BRARENEX.Gateways
         {
             dynamic inputs = Newtonsoft.Json.JsonConvert.DeserializeObject(jsonInput);
             string errorCode = "73500261";
-            string tempResult = "";
+            string postResponse = "";
             StreamWriter myWriter = null; //it will store the Posted Data 
             HttpWebRequest objRequest = null;
             try
@@ -42,34 +42,34 @@ namespace BRARENEX.Gateways
                     }
                     using (var sr = new StreamReader(((HttpWebResponse)objRequest.GetResponse()).GetResponseStream()))
                     {
-                        tempResult = sr.ReadToEnd();
+                        postResponse = sr.ReadToEnd();
                         sr.Close();
                     }
                 }
             }
             catch (Exception)
             {
-                tempResult = "-73500200";
+                postResponse = "-73500200";
             }
 
 
 
-            if (!string.IsNullOrEmpty(tempResult))
+            if (!string.IsNullOrEmpty(postResponse))
             {
-                inputs.GatewayResponse = tempResult;
+                inputs.GatewayResponse = postResponse;
 
-                var paymentResultId = "";
-                if (!string.IsNullOrEmpty(inputs.PaymentGatewayID.ToString()) && (int.Parse(inputs.PaymentGatewayID.ToString()) > 0)) paymentResultId += String.Format("{0}={1}&", "GatewayId", inputs.PaymentGatewayID.ToString());
-
-
-                if (!string.IsNullOrEmpty(inputs.TransactionKey.ToString())) paymentResultId += String.Format("{0}={1}&", "TransactionId", inputs.TransactionKey.ToString());
-
-                if (!string.IsNullOrEmpty(inputs.OwnerID.ToString()) && (int.Parse(inputs.OwnerID.ToString()) > 0)) paymentResultId += String.Format("{0}={1}&", "OwnerId", inputs.OwnerID.ToString());
-
-                if (!string.IsNullOrEmpty(inputs.AmountToPay.ToString()) && (decimal.Parse(inputs.AmountToPay.ToString()) > 0)) paymentResultId += String.Format("{0}={1}&", "AmountToPay", inputs.AmountToPay.ToString());
+                var paymentDetails = "";
+                if (!string.IsNullOrEmpty(inputs.PaymentGatewayID.ToString()) && (int.Parse(inputs.PaymentGatewayID.ToString()) > 0)) paymentDetails += String.Format("{0}={1}&", "GatewayId", inputs.PaymentGatewayID.ToString());
 
 
-                inputs.Result = ParseResponse(paymentResultId, tempResult);
+                if (!string.IsNullOrEmpty(inputs.TransactionKey.ToString())) paymentDetails += String.Format("{0}={1}&", "TransactionId", inputs.TransactionKey.ToString());
+
+                if (!string.IsNullOrEmpty(inputs.OwnerID.ToString()) && (int.Parse(inputs.OwnerID.ToString()) > 0)) paymentDetails += String.Format("{0}={1}&", "OwnerId", inputs.OwnerID.ToString());
+
+                if (!string.IsNullOrEmpty(inputs.AmountToPay.ToString()) && (decimal.Parse(inputs.AmountToPay.ToString()) > 0)) paymentDetails += String.Format("{0}={1}&", "AmountToPay", inputs.AmountToPay.ToString());
+
+
+                inputs.Result = ParseResponse(paymentDetails, postResponse);
             }
             inputs.ErrorCode = errorCode;
             jsonInput = Newtonsoft.Json.JsonConvert.SerializeObject(inputs);

@@ -34,13 +34,13 @@ namespace BRARENEX.Gateways
                 if (!string.IsNullOrEmpty(url))
                 {
                     // Create the request back
-                    string ValidationGatewayUrl = gatewayResponse + "&cmd=_notify-validate";
+                    string validationRequest = gatewayResponse + "&cmd=_notify-validate";
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 
                     // Set values for the request back
                     req.ContentType = "application/x-www-form-urlencoded";
                     req.Method = "POST";
-                    req.ContentLength = ValidationGatewayUrl.Length;
+                    req.ContentLength = validationRequest.Length;
 
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
@@ -48,7 +48,7 @@ namespace BRARENEX.Gateways
                     try
                     {
                         writer = new StreamWriter(req.GetRequestStream());
-                        writer.Write(ValidationGatewayUrl);
+                        writer.Write(validationRequest);
                     }
                     catch (Exception e)
                     {

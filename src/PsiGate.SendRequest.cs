@@ -12,7 +12,7 @@ namespace BRARENEX.Gateways
         private void SendRequest(ref string jsonInput)
         {
             dynamic jsonObject = JsonConvert.DeserializeObject(jsonInput);
-            string transResponse = "73500261";
+            string errorCode = "73500261";
             var response = string.Empty;
             var jsonOutput = string.Empty;
             StreamWriter streamWriter = null;
@@ -33,7 +33,7 @@ namespace BRARENEX.Gateways
                     }
                     catch (Exception)
                     {
-                        transResponse = "-73500100";
+                        errorCode = "-73500100";
                     }
                     finally
                     {
@@ -54,36 +54,36 @@ namespace BRARENEX.Gateways
             {
                 jsonObject.GatewayResponse = "-73500200";
             }
-            string dataContained = string.Empty;
+            string paymentDetails = string.Empty;
             if (!string.IsNullOrEmpty(response))
             {
                 jsonObject.GatewayResponse = response;
-                dataContained = "";
+                paymentDetails = "";
                 if (!string.IsNullOrEmpty(jsonObject.PaymentGatewayID.ToString()) && int.Parse(jsonObject.PaymentGatewayID.ToString()) > 0)
                 {
-                    dataContained += string.Format("{0}={1}&", "GatewayId", jsonObject.PaymentGatewayID.ToString());
+                    paymentDetails += string.Format("{0}={1}&", "GatewayId", jsonObject.PaymentGatewayID.ToString());
                 }
                 if (!string.IsNullOrEmpty(jsonObject.TransactionKey.ToString()))
                 {
-                    dataContained += string.Format("{0}={1}&", "TransactionId", jsonObject.TransactionKey.ToString());
+                    paymentDetails += string.Format("{0}={1}&", "TransactionId", jsonObject.TransactionKey.ToString());
                 }
                 if (!string.IsNullOrEmpty(jsonObject.OwnerID.ToString()) && int.Parse(jsonObject.OwnerID.ToString()) > 0)
                 {
-                    dataContained += string.Format("{0}={1}&", "OwnerId", jsonObject.OwnerID.ToString());
+                    paymentDetails += string.Format("{0}={1}&", "OwnerId", jsonObject.OwnerID.ToString());
                 }
                 if (!string.IsNullOrEmpty(jsonObject.AmountToPay.ToString()) && decimal.Parse(jsonObject.AmountToPay.ToString()) > 0)
                 {
-                    dataContained += string.Format("{0}={1}&", "AmountToPay", jsonObject.AmountToPay.ToString());
+                    paymentDetails += string.Format("{0}={1}&", "AmountToPay", jsonObject.AmountToPay.ToString());
                 }
 
-                jsonOutput = ParseResponse(dataContained, response);
+                jsonOutput = ParseResponse(paymentDetails, response);
             }
 
             dynamic gatewayObject = JsonConvert.DeserializeObject(jsonOutput);
 
             jsonObject.Result = gatewayObject?.Approved.ToString();
             jsonObject.ErrorDesc = gatewayObject?.ErrMsg.ToString();
-            jsonObject.ErrorCode = transResponse;
+            jsonObject.ErrorCode = errorCode;
             jsonInput = JsonConvert.SerializeObject(jsonObject);
         }
     }

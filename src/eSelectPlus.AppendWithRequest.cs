@@ -9,23 +9,23 @@ using Newtonsoft.Json;
     {
         private string AppendWithRequest(string jsonVariables)
         {
-            var HTMLDATAToDB = string.Empty;
+            var appendedValues = string.Empty;
             dynamic data = JsonConvert.DeserializeObject(jsonVariables);
-            dynamic theArray = data.GatewayConfVariables;
-            if (theArray != null)
+            dynamic confVariables = data.GatewayConfVariables;
+            if (confVariables != null)
             {
-                for (var i = 0; i < theArray.Count; i++)
+                for (var i = 0; i < confVariables.Count; i++)
                 {
-                    if (!string.IsNullOrEmpty((string)theArray[i].VariableName) && theArray[i].IsPost.ToString() == "True" && theArray[i].VariableName != "TAMPER_PROOF_SEAL")
+                    if (!string.IsNullOrEmpty((string)confVariables[i].VariableName) && confVariables[i].IsPost.ToString() == "True" && confVariables[i].VariableName != "TAMPER_PROOF_SEAL")
                     {
-                        if (!string.IsNullOrEmpty((string)theArray[i].VariableValue) && theArray[i].VariableName == "send-ipn")
+                        if (!string.IsNullOrEmpty((string)confVariables[i].VariableValue) && confVariables[i].VariableName == "send-ipn")
                         {
-                            HTMLDATAToDB += theArray[i].VariableValue;
+                            appendedValues += confVariables[i].VariableValue;
                         }
                     }
                 }
             }
-            return HTMLDATAToDB;
+            return appendedValues;
         }
     }
 }

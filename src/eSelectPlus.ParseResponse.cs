@@ -12,11 +12,11 @@ namespace BRARENEX.Gateways
         public string ParseResponse(string gatewayResponse, string jsonInput)
         {
             string responseCode = "Failed";
-            string psstoreid = string.Empty;
+            string psStoreId = string.Empty;
             string hpp_key = string.Empty;
             string url = string.Empty;
             int paymentGatewayId = 0;
-            int OwnerId = 0;
+            int ownerId = 0;
             dynamic jsonData = JsonConvert.DeserializeObject(jsonInput);
             string ownerIdText = jsonData.OwnerID.ToString() ?? "";
             string paymentGatewayIdText = jsonData.PaymentGatewayID.ToString() ?? "";
@@ -27,35 +27,35 @@ namespace BRARENEX.Gateways
             }
             if (!string.IsNullOrEmpty(ownerIdText))
             {
-                int.TryParse(ownerIdText, out OwnerId);
+                int.TryParse(ownerIdText, out ownerId);
             }
-            if (paymentGatewayId > 0 && OwnerId > 0)
+            if (paymentGatewayId > 0 && ownerId > 0)
             {
-                foreach (var key in jsonData.GatewayConfigs)
+                foreach (var confVariable in jsonData.GatewayConfigs)
                 {
-                    if (key == null)
+                    if (confVariable == null)
                     {
                         continue;
                     }
-                    if (key.VariableName == null || key.VariableValue == null)
+                    if (confVariable.VariableName == null || confVariable.VariableValue == null)
                     {
                         continue;
                     }
-                    if (string.Equals(key.VariableName.ToString(), "ps_store_id"))
+                    if (string.Equals(confVariable.VariableName.ToString(), "ps_store_id"))
                     {
-                        psstoreid = key.VariableValue;
+                        psStoreId = confVariable.VariableValue;
                     }
-                    if (string.Equals(key.VariableName.ToString(), "hpp_key"))
+                    if (string.Equals(confVariable.VariableName.ToString(), "hpp_key"))
                     {
-                        hpp_key = key.VariableValue;
+                        hpp_key = confVariable.VariableValue;
                     }
-                    if (string.Equals(key.VariableName.ToString(), "TransactionVerificationURL"))
+                    if (string.Equals(confVariable.VariableName.ToString(), "TransactionVerificationURL"))
                     {
-                        url = key.VariableValue;
+                        url = confVariable.VariableValue;
                     }
                 }
             }
-            gatewayResponse = "ps_store_id=" + psstoreid + "&hpp_key=" + hpp_key + "&transactionKey=" + transactionKey;
+            gatewayResponse = "ps_store_id=" + psStoreId + "&hpp_key=" + hpp_key + "&transactionKey=" + transactionKey;
             if (!string.IsNullOrEmpty(url))
             {
                 responseCode = ValidateRequest(gatewayResponse, url);

@@ -13,7 +13,7 @@ namespace BRARENEX.Gateways
         {
             dynamic data = JsonConvert.DeserializeObject(jsonInput);
             HttpWebRequest request = null;
-            string output = "";
+            string paymentDetails = "";
             string gatewayCode = "73500261";
             string gatewayResponse = "";
             StreamWriter requestWriter = null;
@@ -58,24 +58,24 @@ namespace BRARENEX.Gateways
                 data.GatewayResponse = gatewayResponse;
                 if (!string.IsNullOrEmpty(((data.PaymentGatewayID)).ToString()) && int.Parse(((data.PaymentGatewayID)).ToString()) > 0)
                 {
-                    output += $"{"GatewayId"}={((data.PaymentGatewayID)).ToString()}&";
+                    paymentDetails += $"{"GatewayId"}={((data.PaymentGatewayID)).ToString()}&";
                 }
                 if (!string.IsNullOrEmpty(((data.TransactionKey)).ToString()))
                 {
-                    output += $"{"TransactionId"}={((data.TransactionKey)).ToString()}&";
+                    paymentDetails += $"{"TransactionId"}={((data.TransactionKey)).ToString()}&";
                 }
                 if (!string.IsNullOrEmpty(((data.OwnerID)).ToString()) && int.Parse(((data.OwnerID)).ToString()) > 0)
                 {
-                    output += $"{"OwnerId"}={((data.OwnerID)).ToString()}&";
+                    paymentDetails += $"{"OwnerId"}={((data.OwnerID)).ToString()}&";
                 }
                 if (!string.IsNullOrEmpty(((data.AmountToPay)).ToString()) && decimal.Parse(((data.AmountToPay)).ToString()) > 0)
                 {
-                    output += $"{"AmountToPay"}={((data.AmountToPay)).ToString()}&";
+                    paymentDetails += $"{"AmountToPay"}={((data.AmountToPay)).ToString()}&";
                 }
             }
             data.ErrorCode = gatewayCode;
             jsonInput = JsonConvert.SerializeObject(data);
-            data.Result = ParseResponse(output, jsonInput);
+            data.Result = ParseResponse(paymentDetails, jsonInput);
             jsonInput = JsonConvert.SerializeObject(data);
         }
     }
