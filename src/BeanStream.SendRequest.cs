@@ -40,7 +40,7 @@ namespace BRARENEX.Gateways
                     {
                         myWriter.Close();
                     }
-                    using (var sr = new StreamReader(((HttpWebResponse)objRequest.GetResponse()).GetResponseStream()))
+                    using (var sr = new StreamReader(objRequest.GetResponse().GetResponseStream()))
                     {
                         postResponse = sr.ReadToEnd();
                         sr.Close();

@@ -87,7 +87,7 @@ namespace BRARENEX.Gateways
                 }
                 else
                 {
-                    szDateFormat = szDateFormat.Replace("YY", "yy"); ;
+                    szDateFormat = szDateFormat.Replace("YY", "yy");
                 }
 
                 if (szMonth == "0")

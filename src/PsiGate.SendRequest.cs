@@ -43,7 +43,7 @@ namespace BRARENEX.Gateways
                         }
                     }
 
-                    using (StreamReader responseStream = new StreamReader(((HttpWebResponse)webRequest.GetResponse()).GetResponseStream()))
+                    using (StreamReader responseStream = new StreamReader(webRequest.GetResponse().GetResponseStream()))
                     {
                         response = responseStream.ReadToEnd();
                         responseStream.Close();

@@ -21,15 +21,15 @@ namespace BRARENEX.Gateways
             {
                 if (!string.IsNullOrEmpty(data.Url.ToString()))
                 {
-                    request = (HttpWebRequest)WebRequest.Create((data.Url).ToString());
+                    request = (HttpWebRequest)WebRequest.Create(data.Url.ToString());
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.Method = "POST";
-                    request.ContentLength = ((data.PostRequest).ToString()).Length;
+                    request.ContentLength = data.PostRequest.ToString().Length;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     try
                     {
                         requestWriter = new StreamWriter(request.GetRequestStream());
-                        requestWriter.Write((data.PostRequest).ToString());
+                        requestWriter.Write(data.PostRequest.ToString());
                     }
                     catch (Exception)
                     {
@@ -56,21 +56,21 @@ namespace BRARENEX.Gateways
             if (!string.IsNullOrEmpty(gatewayResponse))
             {
                 data.GatewayResponse = gatewayResponse;
-                if (!string.IsNullOrEmpty(((data.PaymentGatewayID)).ToString()) && int.Parse(((data.PaymentGatewayID)).ToString()) > 0)
+                if (!string.IsNullOrEmpty(data.PaymentGatewayID.ToString()) && int.Parse(data.PaymentGatewayID.ToString()) > 0)
                 {
-                    paymentDetails += $"{"GatewayId"}={((data.PaymentGatewayID)).ToString()}&";
+                    paymentDetails += $"GatewayId={data.PaymentGatewayID.ToString()}&";
                 }
-                if (!string.IsNullOrEmpty(((data.TransactionKey)).ToString()))
+                if (!string.IsNullOrEmpty(data.TransactionKey.ToString()))
                 {
-                    paymentDetails += $"{"TransactionId"}={((data.TransactionKey)).ToString()}&";
+                    paymentDetails += $"TransactionId={data.TransactionKey.ToString()}&";
                 }
-                if (!string.IsNullOrEmpty(((data.OwnerID)).ToString()) && int.Parse(((data.OwnerID)).ToString()) > 0)
+                if (!string.IsNullOrEmpty(data.OwnerID.ToString()) && int.Parse(data.OwnerID.ToString()) > 0)
                 {
-                    paymentDetails += $"{"OwnerId"}={((data.OwnerID)).ToString()}&";
+                    paymentDetails += $"OwnerId={data.OwnerID.ToString()}&";
                 }
-                if (!string.IsNullOrEmpty(((data.AmountToPay)).ToString()) && decimal.Parse(((data.AmountToPay)).ToString()) > 0)
+                if (!string.IsNullOrEmpty(data.AmountToPay.ToString()) && decimal.Parse(data.AmountToPay.ToString()) > 0)
                 {
-                    paymentDetails += $"{"AmountToPay"}={((data.AmountToPay)).ToString()}&";
+                    paymentDetails += $"AmountToPay={data.AmountToPay.ToString()}&";
                 }
             }
             data.ErrorCode = gatewayCode;

@@ -44,7 +44,7 @@ namespace BRARENEX.Gateways
                         }
                     }
 
-                    using (var sReader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()))
+                    using (var sReader = new StreamReader(request.GetResponse().GetResponseStream()))
                     {
                         retValue = sReader.ReadToEnd();
                         sReader.Close();
@@ -56,10 +56,8 @@ namespace BRARENEX.Gateways
                         {
                             retValue = arrURLReturn[4];
                             // make sure 2 equals signs don't show up in the output
-                            int origLen = retValue.Length;
                             int index = retValue.IndexOf('=', 1);
-                            string newValue = retValue.Substring(retValue.Length - (origLen - (index + 1)));
-                            retValue = newValue.ToUpper() == "VALID-APPROVED" ? "Approved" : "Failed";
+                            retValue = retValue.Substring(index + 1).ToUpper() == "VALID-APPROVED" ? "Approved" : "Failed";
                         }
                     }
                 }

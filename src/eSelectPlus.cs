@@ -44,14 +44,14 @@ namespace BRARENEX.Gateways
       {
          ConstructRequest(ref jsonInput, jsonConfVars);
          SendRequest(ref jsonInput);
-         return (jsonInput);
+         return jsonInput;
       }
 
       private void ConstructRequest(ref String jsonInput, String jsonConfVars)
       {
          dynamic data = JsonConvert.DeserializeObject(jsonInput);
          dynamic confData = JsonConvert.DeserializeObject(jsonConfVars);
-         if (String.IsNullOrWhiteSpace((data.Url).ToString()))
+         if (String.IsNullOrWhiteSpace(data.Url.ToString()))
          {
             data.Url = GatewayUrl;
          }
@@ -68,7 +68,7 @@ namespace BRARENEX.Gateways
          {
             if (postFields[i, 0] != "" && data[postFields[i, 1]] != null)
             {
-               postRequest += $"{postFields[i, 0]}={HttpUtility.UrlEncode((data[postFields[i, 1]]).ToString())}&";
+               postRequest += $"{postFields[i, 0]}={HttpUtility.UrlEncode(data[postFields[i, 1]].ToString())}&";
             }
          }
          if (Amount != "" && data.GatewayAmount != null)
@@ -77,17 +77,17 @@ namespace BRARENEX.Gateways
          }
          if (ExpDate != "" && data.Month != null && data.Year != null)
          {
-            postRequest += $"{ExpDate}={FormatDate(ExpDateFormat, (data.Month).ToString(), (data.Year).ToString())}&";
+            postRequest += $"{ExpDate}={FormatDate(ExpDateFormat, data.Month.ToString(), data.Year.ToString())}&";
          }
          if (ExpiryYear != "" && data.Year != null)
          {
-            postRequest += $"{ExpiryYear}={FormatDate(ExpDateFormat, (data.Year).ToString())}&";
+            postRequest += $"{ExpiryYear}={FormatDate(ExpDateFormat, data.Year.ToString())}&";
          }
          if (confData.GatewayConfVariables != null)
          {
             foreach (dynamic confVariable in confData.GatewayConfVariables)
             {
-               if ((confVariable.IsPost).ToString() == "True" && (confVariable.VariableName).ToString() != "TAMPER_PROOF_SEAL")
+               if (confVariable.IsPost.ToString() == "True" && confVariable.VariableName.ToString() != "TAMPER_PROOF_SEAL")
                {
                   postRequest += $"{confVariable.VariableName}={confVariable.VariableValue}&";
                }
